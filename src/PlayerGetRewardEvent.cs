@@ -1,0 +1,7 @@
+public struct PlayerGetRewardEvent
+{
+    /// <summary>
+    /// Carries only the config; unlike RewardData it has no count.
+    /// </summary>
+    public RewardConfig rewardConfig;
+}

@@ -131,14 +131,25 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A playing source stops when its clip ends unless it loops.</summary>
+    /// <summary>A playing source stops when its clip ends unless it loops, or when its clip is
+    /// replaced.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
+        AudioClip current;
         public float volume = 1;
         public bool loop, playOnAwake = true;
         public bool isPlaying { get; private set; }
         public float time { get; private set; }
+
+        public AudioClip clip
+        {
+            get => current;
+            set
+            {
+                current = value;
+                isPlaying = false;
+            }
+        }
 
         public void Play()
         {

@@ -40,6 +40,10 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent = null) where T : Object =>
             Engine.Instantiate(original, parent);
+
+        /// <summary>The components of type T on active scene objects.</summary>
+        public static T[] FindObjectsOfType<T>() =>
+            Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
     }
 
     public sealed class GameObject : Object

@@ -224,9 +224,9 @@ public class AudioSystem : MonoBehaviour, ISystem
         AudioItem item = GetAudioItem();
 
         // 取消生命周期
-        if (m_dAudioClipLifeTime.ContainsKey(soundPath))
+        if (m_dAudioClipLifeTime.ContainsKey(System.IO.Path.GetFileName(soundPath)))
         {
-            m_dAudioClipLifeTime.Remove(soundPath);
+            m_dAudioClipLifeTime.Remove(System.IO.Path.GetFileName(soundPath));
         }
 
         AudioClip audioClip = await Loader.LoadAsync<AudioClip>(soundPath);

@@ -10,6 +10,7 @@ public class BGMTransitioWithFade : IBGMTransitionStrategy
     /// </summary>
     public async UniTask BGMTransition(AudioItem originAudioItem, AudioItem newAudioItem)
     {
+        newAudioItem.audioSource.volume = 0f;
         newAudioItem.Play();
         DOTween.To(() => originAudioItem.audioSource.volume, x => originAudioItem.audioSource.volume = x, 0f, 1.5f);
         await DOTween.To(() => newAudioItem.audioSource.volume, x => newAudioItem.audioSource.volume = x, 1f, 1.5f);

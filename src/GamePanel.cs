@@ -273,6 +273,11 @@ public class GamePanel : UIBase<GamePanel>, IController
             txtScore.text = score.ToString();
         }
     }
+    private void OnDestroy()
+    {
+        GameArchitecture.Interface.Deinit();
+    }
+
     public IArchitecture GetArchitecture()
     {
         return GameArchitecture.Interface;

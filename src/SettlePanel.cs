@@ -57,6 +57,7 @@ public class SettlePanel : UIBase<SettlePanel>
         // panel is shown again.
         if (!isSetData)
         {
+            isSetData = true;
             winPanel.SetActive(isWin);
             losePanel.SetActive(!isWin);
 

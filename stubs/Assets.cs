@@ -162,6 +162,9 @@ namespace UnityEngine
         void Update()
         {
             if (!isPlaying) return;
+            // An unloaded clip falls silent.
+            if (current == null) isPlaying = false;
+            if (!isPlaying) return;
             time += Time.deltaTime;
             if (time < clip.length) return;
             if (loop) time -= clip.length;
@@ -220,6 +223,7 @@ namespace UnityEngine
         public static void UnloadAsset(Object asset)
         {
             foreach (var key in cache.Where(p => ReferenceEquals(p.Value, asset)).Select(p => p.Key).ToList()) cache.Remove(key);
+            asset.destroyed = true;
         }
     }
 }

@@ -30,8 +30,8 @@ namespace UnityEngine
         public static void Reset()
         {
             SynchronizationContext.SetSynchronizationContext(context);
-            QFramework.ArchitectureRegistry.DeinitAll();
             foreach (var go in objects.ToArray()) DestroyNow(go);
+            QFramework.ArchitectureRegistry.DeinitAll();
             objects.Clear(); toDestroy.Clear(); operations.Clear(); yields.Clear(); delays.Clear(); waits.Clear();
             coroutines.Clear(); context.queue.Clear(); DG.Tweening.DOTween.tweens.Clear();
             Physics.pairs.Clear(); Resources.cache.Clear(); Input.Reset();

@@ -53,7 +53,8 @@ namespace QFramework
         void UnRegister();
     }
 
-    public abstract class AbstractSystem : ISystem
+    /// <summary>What systems and models share: their architecture and their init.</summary>
+    public abstract class ArchitecturePart
     {
         IArchitecture architecture;
         public bool Initialized { get; set; }
@@ -65,16 +66,12 @@ namespace QFramework
         protected virtual void OnDeinit() { }
     }
 
-    public abstract class AbstractModel : IModel
+    public abstract class AbstractSystem : ArchitecturePart, ISystem
     {
-        IArchitecture architecture;
-        public bool Initialized { get; set; }
-        public IArchitecture GetArchitecture() => architecture;
-        public void SetArchitecture(IArchitecture value) => architecture = value;
-        public void Init() => OnInit();
-        public void Deinit() => OnDeinit();
-        protected abstract void OnInit();
-        protected virtual void OnDeinit() { }
+    }
+
+    public abstract class AbstractModel : ArchitecturePart, IModel
+    {
     }
 
     internal static class ArchitectureRegistry

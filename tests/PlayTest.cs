@@ -9,6 +9,7 @@ using Xunit;
 public abstract class PlayTest : IDisposable
 {
     readonly List<string> exceptions = new List<string>();
+    protected readonly List<string> logs = new List<string>();
     readonly LogCallback onLog;
 
     protected PlayTest()
@@ -16,6 +17,7 @@ public abstract class PlayTest : IDisposable
         onLog = (message, stackTrace, type) =>
         {
             if (type == LogType.Exception) exceptions.Add(message + "\n" + stackTrace);
+            logs.Add(message);
         };
         Application.logMessageReceived += onLog;
         Host.Start();

@@ -94,7 +94,7 @@ public class RuleTests : PlayTest
             await panel.StartTransition();
             covered = true;
         }
-        Cover();
+        Cover().Forget();
         Run("frames 1");
         var material = GameObject.Find("Transition").GetComponent<UnityEngine.UI.Image>().material;
         Run("frames 10");

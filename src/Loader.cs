@@ -39,9 +39,8 @@ public static class Loader
 
     public static void Unload(string name)
     {
-        if (loaded.TryGetValue(name, out var asset))
+        if (loaded.Remove(name, out var asset))
         {
-            loaded.Remove(name);
             Resources.UnloadAsset(asset);
         }
     }

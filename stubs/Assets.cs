@@ -139,7 +139,7 @@ namespace UnityEngine
         public float volume = 1;
         public bool loop, playOnAwake = true;
         public bool isPlaying { get; private set; }
-        public float time { get; private set; }
+        float time;
 
         public AudioClip clip
         {
@@ -182,7 +182,6 @@ namespace UnityEngine
     {
         internal readonly TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
         internal Action action;
-        public bool isDone => tcs.Task.IsCompleted;
 
         internal AsyncOperation(Action action = null)
         {

@@ -107,7 +107,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         internal virtual bool isActiveAndEnabled => gameObject.activeInHierarchy;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();

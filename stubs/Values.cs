@@ -183,7 +183,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
 
         public static bool GetKey(KeyCode key) => keys.Contains(key);
-        public static bool GetMouseButton(int button) => held[button];
         public static bool GetMouseButtonDown(int button) => down[button];
         public static bool GetMouseButtonUp(int button) => up[button];
 

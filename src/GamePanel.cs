@@ -35,6 +35,7 @@ public class GamePanel : UIBase<GamePanel>, IController
     ScoreSystem scoreSystem;
     int currentDisplayScore = 0;
     bool isAnimatingScore = false;
+    int scoreAnimationId = 0;
 
     /// <summary>
     /// Score text is reset and hearts are built before the events are registered, so no event
@@ -224,7 +225,9 @@ public class GamePanel : UIBase<GamePanel>, IController
     private async UniTaskVoid PlayScoreAnimation(int targetScore)
     {
         // A new target stops the running loop, and the one-frame yield lets that loop see the flag
-        // and exit before this one starts from the score it reached.
+        // and exit before this one starts from the score it reached. Only the latest call keeps
+        // animating, so targets that arrive in the same frame leave the last one on screen.
+        int animationId = ++scoreAnimationId;
         if (isAnimatingScore)
         {
             // 如果正在播放动画，停止当前动画
@@ -237,7 +240,7 @@ public class GamePanel : UIBase<GamePanel>, IController
         float animationDuration = 0.5f; 
         float elapsedTime = 0f;
 
-        while (elapsedTime < animationDuration && isAnimatingScore)
+        while (elapsedTime < animationDuration && isAnimatingScore && animationId == scoreAnimationId)
         {
             elapsedTime += Time.deltaTime;
 
@@ -257,7 +260,7 @@ public class GamePanel : UIBase<GamePanel>, IController
         }
 
         // 确保最终分数正确
-        if (isAnimatingScore)
+        if (isAnimatingScore && animationId == scoreAnimationId)
         {
             currentDisplayScore = targetScore;
             UpdateScoreText(targetScore);

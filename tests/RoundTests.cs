@@ -138,7 +138,7 @@ public class RoundTests : PlayTest
         Run("frames 60");
         Assert.NotNull(boxes[0].GetComponent<SpriteRenderer>().sprite);
         Assert.Contains("Score \"0\"", Host.Show());
-        foreach (var box in boxes.Skip(1)) Touch(box);
+        foreach (var box in boxes.Skip(1)) box.transform.position = Player.position;
         Run("frames 100");
 
         Assert.Empty(Rewards);

@@ -45,6 +45,11 @@ public class AudioSystem : MonoBehaviour, ISystem
         DontDestroyOnLoad(gameObject);
     }
 
+    private void OnDestroy()
+    {
+        AudioSettings.OnAudioConfigurationChanged -= OnAudioConfigurationChanged;
+    }
+
     /// <summary>
     /// Ticks the unload countdown once per physics step. A clip whose time reaches zero is unloaded
     /// on the next tick after that.
@@ -88,10 +93,9 @@ public class AudioSystem : MonoBehaviour, ISystem
     /// <returns></returns>
     public async UniTask SetBGM(string soundPath, IBGMTransitionStrategy transitionStrategy)
     {
-        // The BGM is compared by clip name while the argument is a load path. The two only match
-        // when the path equals the asset name.
+        // The BGM is compared by clip name, so the asset name is taken from the load path.
         if (m_pCurrentBGMAudioItem != null)
-            if (m_pCurrentBGMAudioItem.clipName == soundPath)
+            if (m_pCurrentBGMAudioItem.clipName == System.IO.Path.GetFileName(soundPath))
                 return;
 
         AudioItem newAudioItem = GetAudioItem();

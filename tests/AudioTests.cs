@@ -40,6 +40,10 @@ public class AudioTests : PlayTest
     public void MusicSwitchesDirectlyOrWithAFadeAndPlaysASequence()
     {
         Run("frames 100");
+        var music = Source("BG_inStart_Night_Parade");
+        Audio.SetBGM("Audio/BG_inStart_Night_Parade", new BGMTransitioDirectly()).Forget();
+        Run("frames 80");
+        Assert.Same(music, Source("BG_inStart_Night_Parade"));
         Audio.SetBGM("Audio/BG_inGame1_Monster_Lurking_Underwater", new BGMTransitioWithFade()).Forget();
         Run("frames 5");
         Assert.True(Source("BG_inGame1_Monster_Lurking_Underwater").volume < 0.3f);

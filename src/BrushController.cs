@@ -33,11 +33,23 @@ public class BrushController : MonoBehaviour,IController
       latePos = transform.position;
    }
 
+   private bool mouseDown, mouseUp;
+
+   /// <summary>
+   /// A press or release is seen only in its own frame, and a frame may run no physics step, so
+   /// each is kept until the next step reads it.
+   /// </summary>
+   private void Update()
+   {
+      mouseDown |= Input.GetMouseButtonDown(0);
+      mouseUp |= Input.GetMouseButtonUp(0);
+   }
+
    private void FixedUpdate()
    {
       if(!brushUsing)
       {
-         if (Input.GetMouseButtonDown(0)) //按下左击
+         if (mouseDown) //按下左击
          {
             // Brushing starts only when the click lands on a collider in layerMask.
             if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out _, float.MaxValue,
@@ -69,7 +81,7 @@ public class BrushController : MonoBehaviour,IController
          // For example, mouseSpeed 0.2 closes 20% of the gap each physics step. Values of 1 or
          // more snap straight to the cursor.
          transform.position = Vector3.Lerp(transform.position,pos,config.mouseSpeed);
-         if (Input.GetMouseButtonUp(0))
+         if (mouseUp)
          {
             EndBrush();
          }
@@ -87,6 +99,7 @@ public class BrushController : MonoBehaviour,IController
          transform.localEulerAngles = new Vector3(0, 0, -180);
       }
       latePos = transform.position;
+      mouseDown = mouseUp = false;
       SetBearColor();
 
       // Called every step. soundLock lets the stroke sound start at most once every 3 s while

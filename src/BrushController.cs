@@ -104,11 +104,11 @@ public class BrushController : MonoBehaviour,IController
 
       // Called every step. soundLock lets the stroke sound start at most once every 3 s while
       // brushing.
-      PlayerBrushAudio().Forget();
+      PlayBrushAudio().Forget();
    }
 
    private bool soundLock;
-   private async UniTaskVoid PlayerBrushAudio()
+   private async UniTaskVoid PlayBrushAudio()
    {
       if (!soundLock && brushUsing)
       {
@@ -137,7 +137,7 @@ public class BrushController : MonoBehaviour,IController
    }
 
    /// <summary>
-   /// Clears the drawer's brawing flag when the brush goes away.
+   /// Clears the drawer's drawing flag when the brush goes away.
    /// </summary>
    private void OnDestroy()
    {
@@ -148,14 +148,14 @@ public class BrushController : MonoBehaviour,IController
    {
       anim.SetBool("active",true);
       brushUsing = true;
-      scratchyCardEffect.brawing = true;
+      scratchyCardEffect.drawing = true;
    }
 
    public void EndBrush()
    {
       anim.SetBool("active",false);
       brushUsing = false;
-      scratchyCardEffect.brawing = false;
+      scratchyCardEffect.drawing = false;
    }
 
    public IArchitecture GetArchitecture()

@@ -2,11 +2,11 @@ using UnityEngine;
 
 /// <summary>
 /// The card that covers each floor. It keeps a mask texture over the map, shown by the card's
-/// material; while brawing, the spot under the cursor is cleared each frame.
+/// material; while drawing, the spot under the cursor is cleared each frame.
 /// </summary>
 public class ScratchyCardEffect : MonoBehaviour
 {
-    public bool brawing;
+    public bool drawing;
 
     [SerializeField] private int maskWidth = 384;
     [SerializeField] private int maskHeight = 216;
@@ -26,7 +26,7 @@ public class ScratchyCardEffect : MonoBehaviour
 
     private void Update()
     {
-        if (!brawing)
+        if (!drawing)
         {
             return;
         }

@@ -68,7 +68,7 @@ public class SettlePanel : UIBase<SettlePanel>
 
                 txtScore.text = string.Format("Points : {0}", score);
 
-                CreateRewradItem(rewardDatas);
+                CreateRewardItem(rewardDatas);
             }
             else
             {
@@ -81,7 +81,7 @@ public class SettlePanel : UIBase<SettlePanel>
     /// <summary>
     /// 创建奖励UI
     /// </summary>
-    private void CreateRewradItem(List<RewardData> rewardDatas)
+    private void CreateRewardItem(List<RewardData> rewardDatas)
     { 
         // Destroy is deferred until the end of the frame, so indexing the children while deleting
         // them stays valid.

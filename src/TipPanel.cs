@@ -7,7 +7,7 @@ public class TipPanel : UIBase<TipPanel>
     /// <summary>
     /// Replaced on each Show and cancelled on Hide, so an earlier delay never closes a reshown tip.
     /// </summary>
-    System.Threading.CancellationTokenSource cancellationToken;
+    System.Threading.CancellationTokenSource cancellationTokenSource;
     private void Awake()
     {
 
@@ -17,8 +17,8 @@ public class TipPanel : UIBase<TipPanel>
     {
         base.Show();
 
-        cancellationToken?.Cancel();
-        cancellationToken = new System.Threading.CancellationTokenSource();
+        cancellationTokenSource?.Cancel();
+        cancellationTokenSource = new System.Threading.CancellationTokenSource();
         DelayClose().Forget();
     }
 
@@ -26,14 +26,14 @@ public class TipPanel : UIBase<TipPanel>
     {
         base.Hide();
 
-        cancellationToken?.Cancel();
+        cancellationTokenSource?.Cancel();
     }
 
     async UniTask DelayClose()
     {
         // Closes after 1 second unless cancelled; a cancelled wait returns true and the tip stays
         // open.
-        if (await UniTask.Delay(1000, cancellationToken: cancellationToken.Token).SuppressCancellationThrow())
+        if (await UniTask.Delay(1000, cancellationToken: cancellationTokenSource.Token).SuppressCancellationThrow())
         {
             return;
         }

@@ -66,7 +66,7 @@ public class RoundTests : PlayTest
         var mask = card.GetComponent<Renderer>().material.GetTexture("_MaskTex");
         var p = Player.position;
         Run($"mouse {p.x + 1920 + 150} {p.z + 1080}", "button down", "frames 30");
-        Assert.True(brush.brushUsing && card.brawing);
+        Assert.True(brush.brushUsing && card.drawing);
         Assert.Equal(p.x + 150, brush.transform.position.x, 0);
         Assert.Equal(0.75f, brush.GetComponent<SpriteRenderer>().color.g, 1);
         Assert.Equal(0, mask.GetPixel((int)(p.x + 150 + 1920) / 10, (int)(p.z + 1080) / 10).a);
@@ -78,11 +78,11 @@ public class RoundTests : PlayTest
         Assert.Contains("Paint_Stroke", Playing());
 
         Run("button up", "frames 100");
-        Assert.False(brush.brushUsing || card.brawing);
+        Assert.False(brush.brushUsing || card.drawing);
         var bear = Player.GetComponent<PlayerController>().GetBearRoot();
         Assert.True(Flat(brush.transform.position - bear) < 1);
         Run($"mouse {p.x + 1920 + 1500} {p.z + 1080}", "button down", "frames 30");
-        Assert.False(brush.brushUsing || card.brawing);
+        Assert.False(brush.brushUsing || card.drawing);
     }
 
     [Fact]

@@ -34,18 +34,15 @@ public class HpController : MonoBehaviour, IController
         // 自动获取子物体组件（如果没有手动赋值）
         if (hpEmpty == null)
         {
-            var emptyTransform = transform.Find("HpEmpty");
-            hpEmpty = emptyTransform?.gameObject;
+            hpEmpty = transform.Find("HpEmpty")?.gameObject;
         }
         if (hpHurt == null)
         {
-            var hurtTransform = transform.Find("HpHurt");
-            hpHurt = hurtTransform?.gameObject;
+            hpHurt = transform.Find("HpHurt")?.gameObject;
         }
         if (hpNormal == null)
         {
-            var normalTransform = transform.Find("HpNormal");
-            hpNormal = normalTransform?.gameObject;
+            hpNormal = transform.Find("HpNormal")?.gameObject;
         }
 
         // 初始化为正常状态

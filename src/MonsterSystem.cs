@@ -50,9 +50,7 @@ public class MonsterSystem : MonoBehaviour, ISystem
     /// </summary>
     public Vector3 GetPlayerPosition()
     {
-        var playerSystem = this.GetSystem<PlayerSystem>();
-        var position = playerSystem.player.transform.position;
-        return position;
+        return this.GetSystem<PlayerSystem>().player.transform.position;
     }
 
     private async UniTaskVoid InitializeMonsters()

@@ -35,8 +35,7 @@ public class PlayerSystem : AbstractSystem
     
     private void ResetPlayerPos()
     {
-        var gameModel = this.GetModel<ConfigModel>();
-        var config = gameModel.config;
+        var config = this.GetModel<ConfigModel>().config;
         // The int overload of Random.Range excludes its upper bound, so with range 5 the x value
         // falls in -5..4.
         int x = Random.Range(-config.playerRespawnRangeX, config.playerRespawnRangeX);

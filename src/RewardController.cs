@@ -37,8 +37,7 @@ public class RewardController : MonoBehaviour, IController
         // With no config the box stays open and keeps isTrigger set, so it never pays out.
         if (config != null)
         {
-            var sprite  = config.icon;
-            spriteRenderer.sprite = sprite;
+            spriteRenderer.sprite = config.icon;
             // The reward event comes 1.4 s after opening. If the box is destroyed first, the delay
             // is cancelled and nothing is sent.
             await UniTask.Delay(1400,cancellationToken:this.GetCancellationTokenOnDestroy());

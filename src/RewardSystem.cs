@@ -31,8 +31,7 @@ public class RewardSystem : MonoBehaviour, ISystem
     /// </summary>
     public RewardConfig GetRewardConfig()
     {
-        var gameModel = this.GetModel<ConfigModel>();
-        var config = gameModel.config;
+        var config = this.GetModel<ConfigModel>().config;
         float totalRatio = 0;
         // 计算总概率
         foreach (var rewardConfig in config.rewardConfigs)
@@ -68,9 +67,7 @@ public class RewardSystem : MonoBehaviour, ISystem
 
     private Vector3 GetPlayerPosition()
     {
-        var playerSystem = this.GetSystem<PlayerSystem>();
-        var position = playerSystem.player.transform.position;
-        return position;
+        return this.GetSystem<PlayerSystem>().player.transform.position;
     }
 
 
@@ -80,8 +77,7 @@ public class RewardSystem : MonoBehaviour, ISystem
     /// </summary>
     private Vector3 GetSpawnPosition()
     {
-        var gameModel = this.GetModel<ConfigModel>();
-        var config = gameModel.config;
+        var config = this.GetModel<ConfigModel>().config;
         Vector3 playerPosition = GetPlayerPosition();
         int maxSpawnAttempts = 50;
         int spawnAttempts = 0;
@@ -138,15 +134,13 @@ public class RewardSystem : MonoBehaviour, ISystem
     /// </summary>
     private void SpawnAllRewardsAsync()
     {
-        var gameModel = this.GetModel<ConfigModel>();
-        var config = gameModel.config;
+        var config = this.GetModel<ConfigModel>().config;
 
         // Runs synchronously despite its name; a rewardNum of 0 or less spawns nothing.
         for (int i = 0; i < config.rewardNum; i++)
         {
             var go = Instantiate(this.goRewardPrefab, GetRewardContainer());
-            var pos = GetSpawnPosition();
-            go.transform.localPosition = pos;
+            go.transform.localPosition = GetSpawnPosition();
             AddReward(go);
         }
     }

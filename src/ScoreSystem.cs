@@ -13,8 +13,7 @@ public class ScoreSystem : AbstractSystem
 
     protected override void OnInit()
     {
-        var gameModel = this.GetModel<ConfigModel>();
-        var config = gameModel.config;
+        var config = this.GetModel<ConfigModel>().config;
         m_maxHp = config.hp;
         m_currentHp = m_maxHp;
         m_score = 0;

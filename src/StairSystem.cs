@@ -65,8 +65,7 @@ public class StairSystem : MonoBehaviour, ISystem
     /// </summary>
     private void SpawnStairs()
     {
-        var gameModel = this.GetModel<ConfigModel>();
-        var config = gameModel.config;
+        var config = this.GetModel<ConfigModel>().config;
 
         // 生成上楼梯
         if (m_upStairPrefab != null)
@@ -77,7 +76,7 @@ public class StairSystem : MonoBehaviour, ISystem
                     m_upStairPrefab,
                     m_stairContainer);
 
-                upStairGo.name = $"UpStair";
+                upStairGo.name = "UpStair";
 
                 // 添加Stair脚本
                 Stair upStair = upStairGo.GetComponent<Stair>();
@@ -109,7 +108,7 @@ public class StairSystem : MonoBehaviour, ISystem
                     m_downStairPrefab,
                     m_stairContainer);
 
-                downStairGo.name = $"DownStair";
+                downStairGo.name = "DownStair";
 
                 // 添加Stair脚本
                 Stair downStair = downStairGo.GetComponent<Stair>();
@@ -135,8 +134,7 @@ public class StairSystem : MonoBehaviour, ISystem
     /// </summary>
     private Vector3 GetUpStairSpawnPosition()
     {
-        var gameModel = this.GetModel<ConfigModel>();
-        var config = gameModel.config;
+        var config = this.GetModel<ConfigModel>().config;
         Vector3 playerPosition = GetPlayerPosition();
         int maxSpawnAttempts = 50;
         int spawnAttempts = 0;
@@ -167,8 +165,7 @@ public class StairSystem : MonoBehaviour, ISystem
     /// </summary>
     private Vector3 GetDownStairSpawnPosition()
     {
-        var gameModel = this.GetModel<ConfigModel>();
-        var config = gameModel.config;
+        var config = this.GetModel<ConfigModel>().config;
         Vector3 playerPosition = GetPlayerPosition();
         int maxSpawnAttempts = 50;
         int spawnAttempts = 0;

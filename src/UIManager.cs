@@ -76,13 +76,13 @@ public class UIManager : MonoBehaviour
     {
         // A type with no attribute gets the default path "UIPrefab/<TypeName>" and the Normal
         // layer.
-        var attr = (t.GetAttribute<UIAttribute>());
+        var attr = t.GetAttribute<UIAttribute>();
         string tPath = string.Empty;
-        UILayer uILayer = UILayer.None;
+        UILayer uiLayer = UILayer.None;
         if (attr != null)
         {
             tPath = attr.Name;
-            uILayer = attr.Layer;
+            uiLayer = attr.Layer;
         }
 
         if (string.IsNullOrEmpty(tPath))
@@ -90,21 +90,19 @@ public class UIManager : MonoBehaviour
             tPath = "UIPrefab/" + t.Name;
         }
 
-        if (uILayer == UILayer.None)
+        if (uiLayer == UILayer.None)
         {
-            uILayer = UILayer.Normal;
+            uiLayer = UILayer.Normal;
         }
 
-        return (tPath, uILayer);
+        return (tPath, uiLayer);
     }
 
     public async UniTask<T> Open<T>() where T : UIBase
     {
-        string path = string.Empty;
         // Each layer keeps its own stack. Opening a screen hides only the previous top of that
         // same layer.
-        UILayer uiLayer = UILayer.None;
-        (path, uiLayer) = GetTPathAndLayer<T>();
+        var (path, uiLayer) = GetTPathAndLayer<T>();
         if (!uiStacks.TryGetValue(uiLayer, out var stack))
         {
             uiStacks[uiLayer] = new List<UIBase>(5);
@@ -158,9 +156,7 @@ public class UIManager : MonoBehaviour
 
     public void Close<T>() where T : UIBase
     {
-        string path = string.Empty;
-        UILayer uiLayer = UILayer.None;
-        (path, uiLayer) = GetTPathAndLayer<T>();
+        var (_, uiLayer) = GetTPathAndLayer<T>();
 
         if (!uiStacks.TryGetValue(uiLayer, out var stack))
         {
@@ -193,9 +189,7 @@ public class UIManager : MonoBehaviour
 
     public void Close(UIBase uiBase)
     {
-        string path = string.Empty;
-        UILayer uiLayer = UILayer.None;
-        (path, uiLayer) = GetTPathAndLayer(uiBase.GetType());
+        var (_, uiLayer) = GetTPathAndLayer(uiBase.GetType());
 
         if (!uiStacks.TryGetValue(uiLayer, out var stack))
         {

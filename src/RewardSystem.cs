@@ -126,17 +126,17 @@ public class RewardSystem : MonoBehaviour, ISystem
     private void InitializeRewards()
     {
         // 开始生成奖励
-        SpawnAllRewardsAsync();
+        SpawnAllRewards();
     }
 
     /// <summary>
     /// 生成所有奖励
     /// </summary>
-    private void SpawnAllRewardsAsync()
+    private void SpawnAllRewards()
     {
         var config = this.GetModel<ConfigModel>().config;
 
-        // Runs synchronously despite its name; a rewardNum of 0 or less spawns nothing.
+        // A rewardNum of 0 or less spawns nothing.
         for (int i = 0; i < config.rewardNum; i++)
         {
             var go = Instantiate(this.goRewardPrefab, GetRewardContainer());

@@ -228,9 +228,10 @@ public class AudioSystem : MonoBehaviour, ISystem
         AudioItem item = GetAudioItem();
 
         // 取消生命周期
-        if (m_dAudioClipLifeTime.ContainsKey(System.IO.Path.GetFileName(soundPath)))
+        string clipName = System.IO.Path.GetFileName(soundPath);
+        if (m_dAudioClipLifeTime.ContainsKey(clipName))
         {
-            m_dAudioClipLifeTime.Remove(System.IO.Path.GetFileName(soundPath));
+            m_dAudioClipLifeTime.Remove(clipName);
         }
 
         AudioClip audioClip = await Loader.LoadAsync<AudioClip>(soundPath);
